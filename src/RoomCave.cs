@@ -138,7 +138,8 @@ public class RoomCave : RoomScript<RoomCave>
 	{
 		yield return C.WalkToClicked();
 		yield return C.FaceClicked();
-		C.Servo.AddInventory(I.Paperweight);
+		Prop("Spring").Hide();
+		C.Servo.AddInventory(I.Spring);
 		yield return E.Break;
 	}
 

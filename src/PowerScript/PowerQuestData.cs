@@ -6,7 +6,7 @@ using PowerTools.Quest;
 
 namespace PowerScript
 {
-		public static class Inventories{
+		public static class I{
 		public static IInventory Paperweight 
 		{
 			get { return PowerQuest.Get.GetInventory("Paperweight"); } 
@@ -97,7 +97,62 @@ namespace PowerScript
 		}
 	}
 
-	public static class Guis {
+	public static class C {
+		public static ICharacter Servo 
+		{
+			get { return PowerQuest.Get.GetCharacter("Servo"); } 
+		}
+		public static ICharacter Master 
+		{
+			get { return PowerQuest.Get.GetCharacter("Master"); } 
+		}
+		public static ICharacter Otto 
+		{
+			get { return PowerQuest.Get.GetCharacter("Otto"); } 
+		}
+		public static ICharacter Boia 
+		{
+			get { return PowerQuest.Get.GetCharacter("Boia"); } 
+		}
+		public static ICharacter Counter 
+		{
+			get { return PowerQuest.Get.GetCharacter("Counter"); } 
+		}
+		public static ICharacter Stacker 
+		{
+			get { return PowerQuest.Get.GetCharacter("Stacker"); } 
+		}
+		public static ICharacter Clock 
+		{
+			get { return PowerQuest.Get.GetCharacter("Clock"); } 
+		}
+		public static ICharacter SkullVoice 
+		{
+			get { return PowerQuest.Get.GetCharacter("SkullVoice"); } 
+		}
+		/// <summary>Get the player character.</summary>
+		public static ICharacter Plr 
+		{
+			get { return PowerQuest.Get.GetPlayer(); } 
+		}
+		/// <summary>Walk the player to the last thing clicked.</summary>
+		public static UnityEngine.Coroutine WalkToClicked()
+		{
+			return PowerQuest.Get.WalkToClicked();
+		}
+		/// <summary>Turn the player to face the last thing clicked.</summary>
+		public static UnityEngine.Coroutine FaceClicked()
+		{
+			return PowerQuest.Get.FaceClicked();
+		}
+		/// <summary>Show text in the current display box.</summary>
+		public static UnityEngine.Coroutine Display(string text, int id = -1)
+		{
+			return PowerQuest.Get.Display(text);
+		}
+	}
+
+	public static class G {
 		public static IGui DialogTree 
 		{
 			get { return PowerQuest.Get.GetGui("DialogTree"); } 
@@ -136,7 +191,7 @@ namespace PowerScript
 		}
 	}
 
-	public static class Rooms {
+	public static class R {
 		public static IRoom Title 
 		{
 			get { return PowerQuest.Get.GetRoom("Title"); } 
@@ -199,7 +254,7 @@ namespace PowerScript
 		}
 	}
 
-	public static class Dialogs {
+	public static class D {
 		public static IDialogTree WithMaster 
 		{
 			get { return PowerQuest.Get.GetDialogTree("WithMaster"); } 
