@@ -50,7 +50,7 @@ namespace PowerTools.Quest
 		public Hotspot GetHotspot(string name) => Hotspots.TryGetValue(name, out Hotspot h) ? h : Hotspots[name] = new Hotspot { ScriptName = name };
 		public Region GetRegion(string name) => Regions.TryGetValue(name, out Region r) ? r : Regions[name] = new Region { ScriptName = name };
 		public Vector2 GetPoint(string name) => Points.TryGetValue(name, out Vector2 p) ? p : Vector2.zero;
-		public IEnumerable<QuestClickable> Clickables => Props.Values.Cast<QuestClickable>().Concat(Hotspots.Values);
+		public IEnumerable<QuestClickable> Clickables => Hotspots.Values.Cast<QuestClickable>().Concat(Props.Values);
 	}
 
 	public class Prop : QuestClickable, IProp

@@ -595,6 +595,7 @@ namespace PowerTools.Quest
 			m_pendingRestore = 0;
 			m_pendingRestart = null;
 			m_room = null;
+			MouseOver = m_clicked = null;
 			State = new GameState();
 			m_scripts = new Dictionary<Type, object>();
 			m_global = NewScript("GlobalScript");
