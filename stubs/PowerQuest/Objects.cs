@@ -239,11 +239,13 @@ namespace PowerTools.Quest
 		public string ScriptName { get; set; }
 		public string m_text;
 		public float m_ratio = -1;
-		public bool Visible = true, Clickable = true;
+		public bool m_visible = true, m_clickable = true;
 		public GuiControl(Gui gui, string name) { m_gui = gui; ScriptName = name; }
+		public bool Visible { get => m_visible; set { if (m_visible != value) { m_visible = value; m_gui.Changed(this); } } }
+		public bool Clickable { get => m_clickable; set { if (m_clickable != value) { m_clickable = value; m_gui.Changed(this); } } }
 		public string Text { get => m_text; set { if (m_text != value) { m_text = value; m_gui.Changed(this); } } }
 		public float Ratio { get => m_ratio; set { if (m_ratio != value) { m_ratio = value; m_gui.Changed(this); } } }
-		public override string ToString() => $"{ScriptName}: {(m_ratio >= 0 ? m_ratio.ToString("0.00") : m_text)}{(Clickable ? "" : " (off)")}";
+		public override string ToString() => $"{ScriptName}: {(m_ratio >= 0 ? m_ratio.ToString("0.00") : m_text)}{(m_clickable ? "" : " (off)")}{(m_visible ? "" : " (hidden)")}";
 	}
 
 	public class Gui : IGui

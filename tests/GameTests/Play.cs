@@ -43,6 +43,26 @@ public abstract class Play : IDisposable
 		return text;
 	}
 
+	/// <summary>From a new game: the paperweight, the shard, the hour set to 2, then the light aimed at the drowsy master.</summary>
+	protected static readonly string[] WakeTheMaster =
+	{
+		"click New", "click Window", "click Mirror", "click Paperweight", "click Clock", "use Paperweight on Pendulum",
+		"click Minutes", "click exit", "wait 1.5", "use Shard on Light", "point SweetSpot",
+	};
+
+	/// <summary>From the Cave's study: the first visit to the stable, which ends back in the Cave.</summary>
+	protected static readonly string[] FirstStableVisit = { "click Hall", "click Kitchen", "click Yard", "click Stable" };
+
+	/// <summary>From the Cave's study after the first stable visit: the skull, three right answers to Otto, the Dungeon.</summary>
+	protected static readonly string[] ToTheDungeon =
+	{
+		"click Hall", "click Kitchen", "click Yard", "click Stable", "click Skull", "click Yard", "click Kitchen", "click Hall",
+		"click Book7", "use Skull on Otto", "wait 5", "use VentriBook on Book9", "wait 5", "use VentriBook on Book4", "wait 5",
+		"use VentriBook on Book6", "wait 5", "look Otto", "click Otto", "click Dungeon",
+	};
+
+	protected static int Count(string text, string part) => text.Split(part).Length - 1;
+
 	protected static GlobalScript Globals => (GlobalScript)PowerQuest.Get.GetScript(typeof(GlobalScript));
 
 	public void Dispose()
