@@ -54,7 +54,7 @@ public abstract class Play : IDisposable
 	protected static readonly string[] FirstStableVisit = { "click Hall", "click Kitchen", "click Yard", "click Stable" };
 
 	/// <summary>From the Cave's study after the first stable visit: the skull, three right answers to Otto, the Dungeon.</summary>
-	protected static readonly string[] ToTheDungeon =
+	protected static readonly string[] SkullToOttoAndDungeon =
 	{
 		"click Hall", "click Kitchen", "click Yard", "click Stable", "click Skull", "click Yard", "click Kitchen", "click Hall",
 		"click Book7", "use Skull on Otto", "wait 5", "use VentriBook on Book9", "wait 5", "use VentriBook on Book4", "wait 5",
