@@ -1,17 +1,20 @@
+using UnityEngine;
 using Xunit;
 
 public class TitleTests : Play
 {
 	[Fact]
-	public void J1_NewGameGoesToTheIntroAndQuitQuits()
+	public void J1_TitleMenuStartsLoadsOpensOptionsAndQuits()
 	{
 		string title = Start();
-		Assert.Contains("== Title ==", title);
-		Assert.Contains("* New: new_EN", title);
+		Assert.Contains("== Title ==\n* New: new_EN\n* Load: load_EN\n* Opt: opt_EN\n* Quit: quit_EN", title);
 		Assert.Equal("", Run("look New"));
-		Assert.Contains("== Intro ==", Run("click New"));
+		Assert.Equal("(there is no save in slot 1)\n", Run("click Load"));
+		Assert.Contains("[Options shown]", Run("click Opt"));
+		Assert.Contains("== Intro ==", Run("key Escape", "click New"));
 		Start();
-		Assert.Contains("Game quit.", Run("click Quit"));
+		Assert.Equal("Game quit.\n", Run("click Quit"));
+		Assert.True(Application.Quitting);
 	}
 
 	[Fact]
@@ -19,11 +22,10 @@ public class TitleTests : Play
 	{
 		Start();
 		string intro = Run("click New");
-		Assert.Contains("* music: intro", intro);
-		Assert.Contains("[Narrator] Inside a manor frozen in time, evil has no hurry.", intro);
-		Assert.Contains("[Narrator] Two hundred years have passed. And now the resurgence begins.", intro);
-		Assert.Contains("== Cave ==", intro);
+		Assert.Contains("== Intro ==\n* music: intro\n[Narrator] Inside a manor frozen in time, evil has no hurry.\n[Narrator] A vampire", intro);
+		Assert.Contains("[Narrator] Two hundred years have passed. And now the resurgence begins.\n* music stops\n== Cave ==", intro);
 		Assert.EndsWith("Servo: I need to find a way to wake him up, or the plan will fail.\n", intro);
-		Assert.Contains("There is no Nothing here.", Run("click Nothing"));
+		Assert.Equal("Servo: The master had this made when he wasn't even a vampire yet.\n", Run("look Portrait"));
+		Assert.Equal("There is no Nothing here.\n", Run("click Nothing"));
 	}
 }
