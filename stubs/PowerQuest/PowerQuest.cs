@@ -269,7 +269,6 @@ namespace PowerTools.Quest
 
 		#region Text player's calls
 		public bool Idle => m_blocking == null && m_pendingRoom == null && m_pendingDialog == null && m_pendingRestore == 0 && m_pendingRestart == null;
-		public bool DialogOpen => m_dialog != null;
 
 		public void Frame()
 		{

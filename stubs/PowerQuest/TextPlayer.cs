@@ -42,12 +42,19 @@ namespace PowerTools.Quest
 		public void Execute(string line)
 		{
 			string[] parts = line.Split('&');
-			Do(parts[0]);
-			foreach (string part in parts.Skip(1))
+			try
 			{
-				string[] words = part.Trim().Split(' ', 2);
-				RunFrames(float.Parse(words[0], CultureInfo.InvariantCulture));
-				Do(words.Length > 1 ? words[1] : "");
+				Do(parts[0]);
+				foreach (string part in parts.Skip(1))
+				{
+					string[] words = part.Trim().Split(' ', 2);
+					RunFrames(float.Parse(words[0], CultureInfo.InvariantCulture));
+					Do(words.Length > 1 ? words[1] : "");
+				}
+			}
+			catch (Exception e) when (e is FormatException || e is ArgumentException)
+			{
+				Debug.Log($"Can't read \"{line.Trim()}\": {e.Message}");
 			}
 			RunUntilIdle();
 		}
@@ -65,7 +72,8 @@ namespace PowerTools.Quest
 					int on = Array.FindIndex(words, w => w.Equals("on", StringComparison.OrdinalIgnoreCase));
 					string itemName = string.Join(" ", words.Skip(1).Take(on - 1));
 					Inventory item = Engine.GetInventoryItems().Cast<Inventory>().FirstOrDefault(i => i.Owned && i.ScriptName.Equals(itemName, StringComparison.OrdinalIgnoreCase));
-					if (on < 2 || item == null) { Debug.Log($"You don't have {itemName}."); break; }
+					if (on < 2) { Debug.Log("Write: use ITEM on NAME"); break; }
+					if (item == null) { Debug.Log($"You don't have {itemName}."); break; }
 					Engine.ActiveInventory = item;
 					Click(string.Join(" ", words.Skip(on + 1)), 0);
 					break;
