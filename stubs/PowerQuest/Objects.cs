@@ -19,7 +19,7 @@ namespace PowerTools.Quest
 		public bool HasPosition;
 		public int LookCount { get; set; }
 		public abstract eQuestClickableType ClickableType { get; }
-		public virtual bool Clickable { get => m_clickable; set => m_clickable = value; }
+		public bool Clickable { get => m_clickable; set => m_clickable = value; }
 		public virtual bool ClickableNow => m_clickable;
 		public Vector2 Position => new Vector2(X, Y);
 		protected static PowerQuest E => PowerQuest.Get;
@@ -31,7 +31,7 @@ namespace PowerTools.Quest
 		public int VisitCount;
 		/// <summary>Name of a method of the room's script to run when a debug restart starts here.</summary>
 		public string m_debugStartFunction;
-		[JsonIgnore] public object Script;
+		public object Script;
 		internal readonly Dictionary<string, Prop> Props = new Dictionary<string, Prop>(StringComparer.OrdinalIgnoreCase);
 		internal readonly Dictionary<string, Hotspot> Hotspots = new Dictionary<string, Hotspot>(StringComparer.OrdinalIgnoreCase);
 		internal readonly Dictionary<string, Region> Regions = new Dictionary<string, Region>(StringComparer.OrdinalIgnoreCase);
@@ -116,7 +116,7 @@ namespace PowerTools.Quest
 	public class Inventory : QuestClickable, IInventory
 	{
 		public string m_animGui, m_animCursor, m_animCursorInactive;
-		[JsonIgnore] public object Script;
+		public object Script;
 		public override eQuestClickableType ClickableType => eQuestClickableType.Inventory;
 		public override bool ClickableNow => m_clickable && Owned && E.GetGui("InventoryBar").Visible;
 		public bool Owned
@@ -138,8 +138,8 @@ namespace PowerTools.Quest
 		public string AnimTalk { get; set; } = "Talk";
 		public string AnimMouth { get; set; }
 		public string Animation;
-		[JsonIgnore] public object Script;
-		internal int m_talking;
+		public object Script;
+		[NonSerialized] internal int m_talking;
 
 		public override eQuestClickableType ClickableType => eQuestClickableType.Character;
 		public override bool ClickableNow => m_clickable && m_visible && RoomName == E.GetCurrentRoom().ScriptName;
@@ -227,7 +227,7 @@ namespace PowerTools.Quest
 	{
 		public string ScriptName { get; set; }
 		public int TimesShown;
-		[JsonIgnore] public object Script;
+		public object Script;
 		internal readonly List<DialogOption> Options = new List<DialogOption>();
 		public DialogOption GetOption(string id) => Options.FirstOrDefault(o => string.Equals(o.Id, id, StringComparison.OrdinalIgnoreCase));
 		public void Start() => PowerQuest.Get.StartDialog(this);
@@ -254,7 +254,7 @@ namespace PowerTools.Quest
 		public bool m_visible;
 		/// <summary>A modal GUI pauses the game, takes the keyboard focus and lists its controls when shown.</summary>
 		public bool Modal;
-		[JsonIgnore] public object Script;
+		public object Script;
 		internal readonly List<GuiControl> Controls = new List<GuiControl>();
 		internal GuiControl Focus;
 		internal int ShownOrder;

@@ -708,7 +708,7 @@ namespace PowerTools.Quest
 			for (Type t = o.GetType(); t != null && t != typeof(object); t = t.BaseType)
 			{
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-					if (!f.IsInitOnly && (f.FieldType.IsPrimitive || f.FieldType.IsEnum || f.FieldType == typeof(string))) yield return f;
+					if (!f.IsInitOnly && !f.IsNotSerialized && (f.FieldType.IsPrimitive || f.FieldType.IsEnum || f.FieldType == typeof(string))) yield return f;
 				if (o is QuestScript) yield break;
 			}
 		}
