@@ -52,7 +52,7 @@ namespace PowerTools.Quest
 					Do(words.Length > 1 ? words[1] : "");
 				}
 			}
-			catch (Exception e) when (e is FormatException || e is ArgumentException)
+			catch (Exception e) when (e is FormatException || e is ArgumentException || e is IndexOutOfRangeException)
 			{
 				Debug.Log($"Can't read \"{line.Trim()}\": {e.Message}");
 			}
@@ -63,8 +63,8 @@ namespace PowerTools.Quest
 		{
 			string[] words = command.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
 			if (words.Length == 0) return;
-			string rest = string.Join(" ", words.Skip(1));
-			switch (words[0].ToLowerInvariant())
+			string verb = words[0].ToLowerInvariant(), rest = string.Join(" ", words.Skip(1));
+			switch (verb)
 			{
 				case "click": Click(rest, 0); break;
 				case "look": Click(rest, 1); break;
@@ -101,8 +101,8 @@ namespace PowerTools.Quest
 					Gui gui = words.Length > 2 ? Engine.FindGui(words[1]) : null;
 					GuiControl control = gui?.Controls.FirstOrDefault(c => c.Visible && (c.ScriptName.Equals(words[2], StringComparison.OrdinalIgnoreCase) || string.Equals(c.Text, string.Join(" ", words.Skip(2)), StringComparison.OrdinalIgnoreCase)));
 					if (control == null || !control.Clickable) { Debug.Log($"There is no {string.Join(" ", words.Skip(1))} to click."); break; }
-					if (words[0] == "drag") control.Ratio = float.Parse(words[3], CultureInfo.InvariantCulture);
-					Engine.ClickGui(gui, control, words[0] == "drag");
+					if (verb == "drag") control.Ratio = float.Parse(words[3], CultureInfo.InvariantCulture);
+					Engine.ClickGui(gui, control, verb == "drag");
 					break;
 				case "inv":
 					Debug.Log("Inventory: " + string.Join(", ", Engine.State.Inventory));
