@@ -71,7 +71,7 @@ namespace PowerTools.Quest
 				case "use":
 					int on = Array.FindIndex(words, w => w.Equals("on", StringComparison.OrdinalIgnoreCase));
 					string itemName = string.Join(" ", words.Skip(1).Take(on - 1));
-					Inventory item = Engine.GetInventoryItems().Cast<Inventory>().FirstOrDefault(i => i.Owned && i.ScriptName.Equals(itemName, StringComparison.OrdinalIgnoreCase));
+					Inventory item = Engine.FindClickable("I." + itemName) as Inventory;
 					if (on < 2) { Debug.Log("Write: use ITEM on NAME"); break; }
 					if (item == null) { Debug.Log($"You don't have {itemName}."); break; }
 					Engine.ActiveInventory = item;
