@@ -228,7 +228,7 @@ namespace PowerTools.Quest
 			Gui gui = FocusedGui;
 			if (gui == null) return;
 			if (nav == eGuiNav.Cancel) { gui.Hide(); return; }
-			if (nav == eGuiNav.Ok) { if (gui.Focus != null) ClickGui(gui, gui.Focus, false); return; }
+			if (nav == eGuiNav.Ok) { if (gui.Focus != null && gui.Focus.Visible && gui.Focus.Clickable) ClickGui(gui, gui.Focus, false); return; }
 			List<GuiControl> controls = gui.Controls.Where(c => c.Visible && c.Clickable && Method(gui.Script, "OnClick" + c.ScriptName) != null).ToList();
 			if (controls.Count == 0) return;
 			int step = nav == eGuiNav.Up || nav == eGuiNav.Left ? -1 : 1, index = controls.IndexOf(gui.Focus);
@@ -281,16 +281,18 @@ namespace PowerTools.Quest
 			Invoke(m_global, "UpdateNoPause");
 			if (!Paused)
 			{
+				bool blockedBefore = GetBlocked();
 				Invoke(m_global, "Update");
 				Invoke(m_room?.Script, "Update");
 				foreach (Routine r in m_background.ToList()) Step(r);
 				m_background.RemoveAll(r => r.Done);
 				if (m_blocking != null) Step(m_blocking);
 				m_skipLine = false;
-				UpdateRegions();
-				if (m_blocking == null) StartNext();
+				bool pending = m_pendingRestore != 0 || m_pendingRestart != null;
+				if (!pending) UpdateRegions();
+				if (m_blocking == null && !pending) StartNext();
 				bool left = Input.GetMouseButtonDown(0), right = Input.GetMouseButtonDown(1);
-				if ((left || right) && !GetBlocked()) Invoke(m_global, "OnMouseClick", left, right);
+				if ((left || right) && !blockedBefore && !pending && !GetBlocked()) Invoke(m_global, "OnMouseClick", left, right);
 			}
 			m_skipLine = false;
 			if (m_pendingRestore != 0) Restore();
@@ -311,14 +313,13 @@ namespace PowerTools.Quest
 			return true;
 		}
 
-		/// <summary>A name the player typed: a clickable thing of the room first, then an item in the bar ("I.Name" for the item alone).</summary>
+		/// <summary>A name the player typed: a thing of the room whenever it has one, else an item in the bar ("I.Name" for the item alone).</summary>
 		public QuestClickable FindClickable(string name)
 		{
 			bool item = name.StartsWith("I.", StringComparison.OrdinalIgnoreCase);
 			if (item) name = name.Substring(2);
-			List<QuestClickable> found = m_items.Values.Where(i => i.Owned && string.Equals(i.ScriptName, name, StringComparison.OrdinalIgnoreCase)).Cast<QuestClickable>().ToList();
-			if (!item)
-				found.InsertRange(0, RoomClickables().Where(c => string.Equals(c.ScriptName, name, StringComparison.OrdinalIgnoreCase)));
+			List<QuestClickable> found = item ? new List<QuestClickable>() : RoomClickables().Where(c => string.Equals(c.ScriptName, name, StringComparison.OrdinalIgnoreCase)).ToList();
+			if (found.Count == 0) found = m_items.Values.Where(i => i.Owned && string.Equals(i.ScriptName, name, StringComparison.OrdinalIgnoreCase)).Cast<QuestClickable>().ToList();
 			return found.FirstOrDefault(c => c.ClickableNow) ?? found.FirstOrDefault();
 		}
 
@@ -384,7 +385,7 @@ namespace PowerTools.Quest
 				yield return ClickChain(verb, target);
 		}
 
-		/// <summary>The room's handler, then the object's own script, then the global script's Unhandled one.</summary>
+		/// <summary>The room's handler, then the object's own script (for two items, then the held one's, the two swapped), then the global script's Unhandled one.</summary>
 		IEnumerator ClickChain(eQuestVerb verb, QuestClickable target)
 		{
 			IInventory item = GetPlayer().ActiveInventory;
@@ -401,6 +402,7 @@ namespace PowerTools.Quest
 					return Chain(null, Handler(m_room.Script, "OnInteract" + name, target), Handler(own, "OnInteract" + suffix, ownArgs), Handler(m_global, "UnhandledInteract", target));
 				default:
 					return Chain(null, Handler(m_room.Script, "OnUseInv" + name, target, item), Handler(own, "OnUseInv" + suffix, ownArgs),
+						inventory ? Handler((item as Inventory)?.Script, "OnUseInvInventory", item, target) : Nothing(),
 						inventory ? Handler(m_global, "UnhandledUseInvInv", item, target) : Handler(m_global, "UnhandledUseInv", target, item));
 			}
 		}

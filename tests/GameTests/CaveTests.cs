@@ -77,6 +77,7 @@ public class CaveTests : Play
 		Assert.Contains("Servo: There's nothing left to salvage.", study);
 		Assert.Contains("Master: Don't you dare.", study);
 		Assert.Contains("Master: I stay the same age forever. It will fade.", study);
+		Assert.DoesNotContain("shouldn't happen", Run("look SweetSpot", "look Spot", "look Clock"));
 		string back = Run(FirstStableVisit);
 		Assert.Contains("Master: It was \"count\", not \"master\".", back);
 		Assert.Contains("Servo: PowerHooves is dead.", back);

@@ -156,8 +156,8 @@ public class ManorTests : Play
 		Assert.Contains("Servo: This would melt the plate.", Run("use Iron on I.Plate"));
 		Assert.Contains("Servo: I only add ingredients to the soup when the pot is over the fire.", Run("use Hooves on Pot"));
 		Assert.Contains("Servo: He wouldn't eat them when he was alive, let alone now.", Run("use Flower on Skull"));
-		Assert.Contains("- Flower", Run("use Flower on Teapot"));
-		Assert.Contains("(hands free)\n- Glue\n- Pawns", Run("use Glue on Pawns"));
+		Assert.Contains("- Flower\nServo: Maybe this will make a nice infusion.", Run("use Teapot on Flower"));
+		Assert.Contains("Servo: This will make it easier.\n- Glue\n(hands free)\n- Pawns", Run("use Pawns on Glue"));
 	}
 
 	[Fact]

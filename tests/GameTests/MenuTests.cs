@@ -19,6 +19,7 @@ public class MenuTests : Play
 		Run("click New");
 		Assert.Contains("BtnSave: Save & quit", Run("gui InventoryBar BtnSettings"));
 		Assert.Contains("[Prompt shown] Ok: Yes | Cancel: Cancel | Text: Do you want to save and quit the game?", Run("gui Options BtnSave"));
+		Assert.Equal("There is no Options Lang to click.\n", Run("gui Options Lang"));
 		Assert.Equal("[Prompt hidden]\n", Run("gui Prompt Cancel"));
 		Assert.EndsWith("(saved in slot 1: Autosave)\nGame quit.\n", Run("gui Options BtnSave", "gui Prompt Yes"));
 	}
@@ -92,6 +93,7 @@ public class MenuTests : Play
 		Assert.Contains("Servo: I need to find a way to wake him up, or the plan will fail.", intro);
 		Assert.Contains("Servo: I'll take the last piece of glass.\n(skipped)", Run("click Mirror & 0.5 click"));
 		Assert.Contains("(skipped)", Run("look Master & 0.5 key Space"));
+		Assert.EndsWith("(skipped)\n", Run("look Portrait & 0.5 click"));
 	}
 
 	[Fact]
@@ -114,6 +116,8 @@ public class MenuTests : Play
 		Assert.Contains("[Options shown]", Run("key F1"));
 		Assert.Equal("[Options] focus: Sub\n[Options] focus: Window\n[Options] focus: Sub\n", Run("key DownArrow", "key DownArrow", "key UpArrow"));
 		Assert.Equal("[Options] Sub: Text, auto advance\n", Run("key Return"));
+		Assert.Contains("* resolution", Run("gui Options Window", "key DownArrow", "key DownArrow", "key Return"));
+		Assert.Equal("", Run("key Return"));
 		Assert.Equal("[Options hidden]\n", Run("key Escape"));
 	}
 }
