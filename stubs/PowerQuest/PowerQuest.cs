@@ -268,7 +268,8 @@ namespace PowerTools.Quest
 		#endregion
 
 		#region Text player's calls
-		public bool Idle => m_blocking == null && m_pendingRoom == null && m_pendingDialog == null && m_pendingRestore == 0 && m_pendingRestart == null;
+		public bool Idle => m_blocking == null && m_pendingRoom == null && m_pendingDialog == null && !RestartPending;
+		bool RestartPending => m_pendingRestore != 0 || m_pendingRestart != null;
 
 		public void Frame()
 		{
@@ -288,7 +289,7 @@ namespace PowerTools.Quest
 				m_background.RemoveAll(r => r.Done);
 				if (m_blocking != null) Step(m_blocking);
 				m_skipLine = false;
-				bool pending = m_pendingRestore != 0 || m_pendingRestart != null;
+				bool pending = RestartPending;
 				if (!pending) UpdateRegions();
 				if (m_blocking == null && !pending) StartNext();
 				bool left = Input.GetMouseButtonDown(0), right = Input.GetMouseButtonDown(1);
@@ -323,8 +324,8 @@ namespace PowerTools.Quest
 			return found.FirstOrDefault(c => c.ClickableNow) ?? found.FirstOrDefault();
 		}
 
-		/// <summary>A GUI shown now, by name.</summary>
-		public Gui FindGui(string name) => m_guis.TryGetValue(name, out Gui gui) && gui.Visible ? gui : null;
+		/// <summary>A GUI shown now that takes clicks, by name: while a menu is open, only the front one.</summary>
+		public Gui FindGui(string name) => m_guis.TryGetValue(name, out Gui gui) && gui.Visible && (FocusedGui ?? gui) == gui ? gui : null;
 
 		public Vector2? FindPlace(string name)
 		{

@@ -99,7 +99,6 @@ namespace PowerTools.Quest
 				case "gui":
 				case "drag":
 					Gui gui = words.Length > 2 ? Engine.FindGui(words[1]) : null;
-					if (Engine.FocusedGui != null && gui != Engine.FocusedGui) gui = null;
 					GuiControl control = gui?.Controls.FirstOrDefault(c => c.Visible && (c.ScriptName.Equals(words[2], StringComparison.OrdinalIgnoreCase) || string.Equals(c.Text, string.Join(" ", words.Skip(2)), StringComparison.OrdinalIgnoreCase)));
 					if (control == null || !control.Clickable) { Debug.Log($"There is no {string.Join(" ", words.Skip(1))} to click."); break; }
 					if (verb == "drag") control.Ratio = Math.Clamp(float.Parse(words[3], CultureInfo.InvariantCulture), 0, 1);
