@@ -9,7 +9,7 @@ using PowerTools.Quest;
 [QuestAutoCompletable]
 public class Prompt 
 {
-	static void Show(string text, string buttonOk, Action onOk = null)
+	public static void Show(string text, string buttonOk, Action onOk = null)
 	{
 		GuiScript<GuiPrompt>.Script.Show(text, buttonOk, onOk);
 	}
@@ -17,7 +17,7 @@ public class Prompt
 	/// <summary>
 	/// Two-button form; the cancel callback runs for the second button.
 	/// </summary>
-	static void Show(string text, string buttonOk, string buttonCancel, Action onOk = null, Action onCancel = null)
+	public static void Show(string text, string buttonOk, string buttonCancel, Action onOk = null, Action onCancel = null)
 	{
 		GuiScript<GuiPrompt>.Script.Show(text, buttonOk, buttonCancel, onOk, onCancel);
 	}

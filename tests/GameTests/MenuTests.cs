@@ -21,6 +21,10 @@ public class MenuTests : Play
 		Assert.Contains("[Prompt shown] Ok: Yes | Cancel: Cancel | Text: Do you want to save and quit the game?", Run("gui Options BtnSave"));
 		Assert.Equal("There is no Options Lang to click.\n", Run("gui Options Lang"));
 		Assert.Equal("[Prompt hidden]\n", Run("gui Prompt Cancel"));
+		bool ok = false;
+		Prompt.Show("Sure?", "Yes", () => ok = true);
+		Assert.Contains("[Prompt shown] Ok: Yes | Text: Sure?\n[Prompt hidden]", Run("gui Prompt Ok"));
+		Assert.True(ok);
 		Assert.EndsWith("(saved in slot 1: Autosave)\nGame quit.\n", Run("gui Options BtnSave", "gui Prompt Yes"));
 	}
 
