@@ -288,7 +288,6 @@ namespace PowerTools.Quest
 				foreach (Routine r in m_background.ToList()) Step(r);
 				m_background.RemoveAll(r => r.Done);
 				if (m_blocking != null) Step(m_blocking);
-				m_skipLine = false;
 				bool pending = RestartPending;
 				if (!pending) UpdateRegions();
 				if (m_blocking == null && !pending) StartNext();

@@ -70,9 +70,9 @@ namespace PowerTools.Quest
 				case "look": Click(rest, 1); break;
 				case "use":
 					int on = Array.FindIndex(words, w => w.Equals("on", StringComparison.OrdinalIgnoreCase));
+					if (on < 2) { Debug.Log("Write: use ITEM on NAME"); break; }
 					string itemName = string.Join(" ", words.Skip(1).Take(on - 1));
 					Inventory item = Engine.FindClickable("I." + itemName) as Inventory;
-					if (on < 2) { Debug.Log("Write: use ITEM on NAME"); break; }
 					if (item == null) { Debug.Log($"You don't have {itemName}."); break; }
 					Engine.ActiveInventory = item;
 					Click(string.Join(" ", words.Skip(on + 1)), 0);
