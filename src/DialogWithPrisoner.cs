@@ -51,7 +51,7 @@ public class DialogWithPrisoner : DialogTreeScript<DialogWithPrisoner>
 	IEnumerator Option2(IDialogOption option)
 	{
 		// The option waits on the condition returned by Globals.AskPieces before it breaks.
-		yield return E.WaitFor(() => {  return Globals.AskPieces(); }, true );
+		yield return E.WaitFor(() => Globals.AskPieces(), true);
 		yield return E.Break;
 	}
 

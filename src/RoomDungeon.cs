@@ -19,7 +19,7 @@ public class RoomDungeon : RoomScript<RoomDungeon>
 	IEnumerator OnEnterRoomAfterFade()
 	{
 		// Music is started on every entry. The first-visit exchange with Boia plays only once.
-		PowerQuest.SystemAudio.PlayMusic("dungeon");
+		SystemAudio.PlayMusic("dungeon");
 
 		if (FirstTimeVisited)
 		{

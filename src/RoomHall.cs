@@ -69,7 +69,7 @@ public class RoomHall : RoomScript<RoomHall>
       yield return E.WaitSkip(1.5f);
       // Otto knocks on the door
       SystemAudio.Play("smash");
-      QuestScript.Camera.Shake(2f, 0.2f, 0.15f);
+      Camera.Shake(2f, 0.2f, 0.15f);
       yield return E.WaitSkip(.5f);
       // The servo turns right
       yield return C.Servo.FaceRight(false);
@@ -138,7 +138,7 @@ public class RoomHall : RoomScript<RoomHall>
     SystemAudio.Play("book");
     yield return C.Servo.PlayAnimation("ReachMid");
     C.Servo.AddInventory(I.VentriBook);
-    QuestScript.Prop("Ventribookhole").Show();
+    Prop("Ventribookhole").Show();
     // The book can be taken only once. SoulMates removes it from the inventory again and hides the
     // gap prop.
     hotspot.Clickable = false;
@@ -271,7 +271,7 @@ public class RoomHall : RoomScript<RoomHall>
         return;
       }
       AskASAP = false;
-      Singleton<PowerQuest>.Get.StartCoroutine(OttoAsking());
+      E.StartCoroutine(OttoAsking());
     }
     else if (E.GetTimerExpired(OttoTimer))
     {
@@ -388,13 +388,13 @@ public class RoomHall : RoomScript<RoomHall>
       yield return C.Servo.FaceLeft(false);
       SystemAudio.Play("pickup");
       yield return C.Servo.PlayAnimation("ReachMid");
-      QuestScript.Prop("Horse").Show();
+      Prop("Horse").Show();
       C.Servo.RemoveInventory(item);
       // The first question comes two seconds after the skull is seated. The reply countdown only
       // begins once that question is fully spoken.
       E.SetTimer(AskTimer, 2);
     }
-    else if (QuestScript.Prop("Horse").Visible)
+    else if (Prop("Horse").Visible)
     {
       yield return C.WalkToClicked();
       yield return C.FaceClicked();
@@ -414,7 +414,7 @@ public class RoomHall : RoomScript<RoomHall>
     yield return C.Servo.FaceLeft(false);
     SystemAudio.Play("pickup");
     yield return C.Servo.PlayAnimation("ReachMid");
-    QuestScript.Prop("Horse").Hide();
+    Prop("Horse").Hide();
     C.Servo.AddInventory(I.Skull);
   }
   IEnumerator UpdateBlocking()
@@ -596,7 +596,7 @@ public class RoomHall : RoomScript<RoomHall>
     yield return C.Servo.PlayAnimation("ReachMid");
     // Hides the gap prop for book 7, reversing what OnInteractHotspotBook7 showed when the book
     // was taken.
-    QuestScript.Prop("Ventribookhole").Hide();
+    Prop("Ventribookhole").Hide();
   }
   IEnumerator OnUseInvHotspotBook5(IHotspot hotspot, IInventory item)
   {
@@ -769,7 +769,7 @@ public class RoomHall : RoomScript<RoomHall>
     yield return C.WalkToClicked();
     yield return C.FaceClicked();
     if (Globals.DungeonAccessible) yield return C.Servo.Say("I don't want nor need to talk to him anymore.", 130);
-    else if (Globals.OttoGrumpy && QuestScript.Prop("Horse").Visible) yield return E.WaitFor(OttoSpeaks);
+    else if (Globals.OttoGrumpy && Prop("Horse").Visible) yield return E.WaitFor(OttoSpeaks);
     else if (Globals.OttoGrumpy) D.WithOtto.Start();
     else // If he's being interviewed
     {
