@@ -357,7 +357,7 @@ public class RoomCave : RoomScript<RoomCave>
 	/// Casts a ray from RayStart toward the mouse and moves the light to where it lands. It runs
 	/// every frame while reflecting.
 	/// </summary>
-	void UpdateLigthSpot()
+	void UpdateLightSpot()
 	{
 		PolygonCollider2D col = Prop("LightPath").Instance.GetComponent<PolygonCollider2D>();
 
@@ -411,7 +411,7 @@ public class RoomCave : RoomScript<RoomCave>
 	void Update()
 	{
 		if (reflecting)
-			UpdateLigthSpot();
+			UpdateLightSpot();
 
 		// Each expiry is one chime, and the timer re-arms 2 seconds later until clockTime chimes
 		// have rung. For example, with clockTime 3 there are three dings 2 seconds apart, then
