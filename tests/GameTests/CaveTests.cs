@@ -4,7 +4,7 @@ using Xunit;
 public class CaveTests : Play
 {
 	[Fact]
-	public void J3_TheClockAndTheLightWakeTheMaster()
+	public void TheClockAndTheLightWakeTheMaster()
 	{
 		Start();
 		string cave = Run("click New", "look Master", "click Mirror", "click Mirror", "click Paperweight", "look Memoir", "click Clock", "click Master");
@@ -63,7 +63,7 @@ public class CaveTests : Play
 	}
 
 	[Fact]
-	public void J4_BackInTheStudyTheMasterExplainsTheSpellAndLaterTellsHisJokeAndHearsTheHorseNews()
+	public void BackInTheStudyTheMasterExplainsTheSpellAndLaterTellsHisJokeAndHearsTheHorseNews()
 	{
 		Start();
 		string part2 = Run(WakeTheMaster);
@@ -86,7 +86,7 @@ public class CaveTests : Play
 	}
 
 	[Fact]
-	public void J5_WithMasterBranchesOnceAndTakesTheShardBackOnBye()
+	public void WithMasterBranchesOnceAndTakesTheShardBackOnBye()
 	{
 		Start(debug: true);
 		Run(WakeTheMaster);

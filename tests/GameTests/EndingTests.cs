@@ -4,7 +4,7 @@ using Xunit;
 public class EndingTests : Play
 {
 	[Fact]
-	public void J11_ThreeIngredientsEndTheGameThroughTheCreditsAndANewGameStarts()
+	public void ThreeIngredientsEndTheGameThroughTheCreditsAndANewGameStarts()
 	{
 		Start(debug: true);
 		Run(WakeTheMaster);

@@ -10,7 +10,7 @@ public class ManorTests : Play
 	}
 
 	[Fact]
-	public void J6_OttoBefriendsTheSkullAndOpensTheDungeon()
+	public void OttoBefriendsTheSkullAndOpensTheDungeon()
 	{
 		Assert.Contains("== Hall ==", ToTheHall(debug: true));
 		Assert.Contains("Servo: But also the chapter on steaks is good.", Run("look Book1"));
@@ -50,7 +50,7 @@ public class ManorTests : Play
 	}
 
 	[Fact]
-	public void J7_KitchenBoilsTheTeaAndMakesTheGlue()
+	public void KitchenBoilsTheTeaAndMakesTheGlue()
 	{
 		ToTheHall(debug: true);
 		Run("click Kitchen", "key BackQuote+I");
@@ -73,7 +73,7 @@ public class ManorTests : Play
 	}
 
 	[Fact]
-	public void J8_TheYardLinksTheKitchenAndTheStableAndHasTheFlower()
+	public void TheYardLinksTheKitchenAndTheStableAndHasTheFlower()
 	{
 		ToTheHall();
 		Assert.Contains("== Yard ==", Run("click Kitchen", "click Yard"));
@@ -85,7 +85,7 @@ public class ManorTests : Play
 	}
 
 	[Fact]
-	public void J9_TheStableHoldsWhatIsLeftOfTheHorse()
+	public void TheStableHoldsWhatIsLeftOfTheHorse()
 	{
 		ToTheHall();
 		string first = Run("click Kitchen", "click Yard", "click Stable");
@@ -110,7 +110,7 @@ public class ManorTests : Play
 	}
 
 	[Fact]
-	public void J10_TheDungeonGivesItsToolsAndTheStackingChallenge()
+	public void TheDungeonGivesItsToolsAndTheStackingChallenge()
 	{
 		Assert.Contains("Boia: That makes you even more useless then.", ToTheDungeon());
 		Assert.Contains("+ Iron", Run("click Iron"));
@@ -143,7 +143,7 @@ public class ManorTests : Play
 	}
 
 	[Fact]
-	public void J12_InventoryItemsLookUseAndCombine()
+	public void InventoryItemsLookUseAndCombine()
 	{
 		Start(debug: true);
 		Run("click New", "key BackQuote+I");
@@ -161,7 +161,7 @@ public class ManorTests : Play
 	}
 
 	[Fact]
-	public void J13_UnhandledClicksGetTheGlobalScriptsLines()
+	public void UnhandledClicksGetTheGlobalScriptsLines()
 	{
 		Start(debug: true);
 		Run("click New", "key BackQuote+I");

@@ -5,7 +5,7 @@ using Xunit;
 public class MenuTests : Play
 {
 	[Fact]
-	public void J14_OptionsChangeAndKeepTheSettingsAndSaveAndQuitAsks()
+	public void OptionsChangeAndKeepTheSettingsAndSaveAndQuitAsks()
 	{
 		Start();
 		Assert.Contains("[Options shown] Volume: 1.00 | Sub: Voice & Text | Window: Windowed, free cursor | Apply: Apply video changes (off) | Lang: English | BtnExit: Close\n", Run("click Opt"));
@@ -43,7 +43,7 @@ public class MenuTests : Play
 	}
 
 	[Fact]
-	public void J15_SaveRestoreAndRestart()
+	public void SaveRestoreAndRestart()
 	{
 		Start();
 		Assert.Contains("(there is no save in slot 1)", Run("key F7"));
@@ -64,7 +64,7 @@ public class MenuTests : Play
 	}
 
 	[Fact]
-	public void J16_HoverTextShowsTheDescriptionAndHidesWhileAScriptBlocks()
+	public void HoverTextShowsTheDescriptionAndHidesWhileAScriptBlocks()
 	{
 		Start();
 		Run("click New");
@@ -73,7 +73,7 @@ public class MenuTests : Play
 	}
 
 	[Fact]
-	public void J17_DebugKeysWorkOnlyInADebugBuild()
+	public void DebugKeysWorkOnlyInADebugBuild()
 	{
 		Start();
 		Assert.Equal("", Run("key BackQuote+I", "key BackQuote+PageDown", "key Period"));
@@ -88,7 +88,7 @@ public class MenuTests : Play
 	}
 
 	[Fact]
-	public void J18_EscapeSkipsACutsceneAndAClickOrSpaceSkipsALine()
+	public void EscapeSkipsACutsceneAndAClickOrSpaceSkipsALine()
 	{
 		Start();
 		string intro = Run("click New & 2 key Escape");
@@ -101,7 +101,7 @@ public class MenuTests : Play
 	}
 
 	[Fact]
-	public void J19_AnItalianSystemLanguageStartsInItalianAndAnyOtherKeepsTheSetting()
+	public void AnItalianSystemLanguageStartsInItalianAndAnyOtherKeepsTheSetting()
 	{
 		Environment.SetEnvironmentVariable("LANG", "it_IT.UTF-8");
 		Assert.Contains("* New: new_IT", Start());
@@ -113,7 +113,7 @@ public class MenuTests : Play
 	}
 
 	[Fact]
-	public void J20_ArrowsMoveTheFocusReturnClicksAndEscapeCancels()
+	public void ArrowsMoveTheFocusReturnClicksAndEscapeCancels()
 	{
 		Start();
 		Run("click New");

@@ -4,7 +4,7 @@ using Xunit;
 public class TitleTests : Play
 {
 	[Fact]
-	public void J1_TitleMenuStartsLoadsOpensOptionsAndQuits()
+	public void TitleMenuStartsLoadsOpensOptionsAndQuits()
 	{
 		string title = Start();
 		Assert.Contains("== Title ==\n* New: new_EN\n* Load: load_EN\n* Opt: opt_EN\n* Quit: quit_EN", title);
@@ -18,7 +18,7 @@ public class TitleTests : Play
 	}
 
 	[Fact]
-	public void J2_IntroNarratesThenTheCaveOpens()
+	public void IntroNarratesThenTheCaveOpens()
 	{
 		Start();
 		string intro = Run("click New");
